@@ -1,0 +1,7 @@
+namespace Brimerel.ICSCommon.Model.Tng
+{
+    public class CommonApplicationMessage
+    {
+        public byte[] Payload { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Brimerel.ICSCommon.Model.Tng
+{
+    public enum RequestType
+    {
+        GET,
+        POST,
+        PUT,
+        DELETE
+    }
+}
