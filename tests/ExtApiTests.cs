@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Brimerel.Agent.Service.ExtApi;
 using Newtonsoft.Json.Linq;
@@ -52,6 +53,14 @@ namespace Brimerel.Agent.Service.Tests
 
             Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
             Assert.Equal("Generic error content", await response.Content.ReadAsStringAsync());
+        }
+
+        [Fact]
+        public async Task ResponseWithoutContentIsSentAndClosed()
+        {
+            var response = await Client.GetAsync(agent.Address + "test/nocontent", new CancellationTokenSource(10000).Token);
+
+            Assert.Equal(HttpStatusCode.NoContent, response.StatusCode);
         }
 
         [Fact]

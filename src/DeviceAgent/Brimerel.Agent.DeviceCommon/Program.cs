@@ -55,8 +55,8 @@ namespace Brimerel.Agent.Service
 
             var response = invoker.SendAsync(request, CancellationToken.None).Result;
             context.Response.StatusCode = (int)response.StatusCode;
-            context.Response.ContentType = response.Content.Headers.ContentType?.ToString();
-            var body = response.Content.ReadAsByteArrayAsync().Result;
+            context.Response.ContentType = response.Content?.Headers.ContentType?.ToString();
+            var body = response.Content?.ReadAsByteArrayAsync().Result ?? new byte[0];
             context.Response.OutputStream.Write(body, 0, body.Length);
             context.Response.Close();
         }
