@@ -165,14 +165,14 @@ namespace Brimerel.Agent.Service.ExtApi
             return request.Content.ReadAsByteArrayAsync().Result;
         }
 
-        private HttpContent GetHttpErrorContent(CommonResponse req)
+        private HttpContent GetHttpErrorContent(CommonResponse res)
         {
-            if (req.Content == null)
+            if (res.Content == null)
             {
                 return new StringContent("Generic error content");
             }
 
-            return GetHttpContent(req.Content, null, null);
+            return GetHttpContent(res.Content, null, null);
         }
 
         private HttpContent GetHttpContent(CommonResponse res)
